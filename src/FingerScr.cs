@@ -7,7 +7,7 @@ public class FingerScr : MonoBehaviour
 
     private void OnEnable()
     {
-        
+        StartCoroutine(Disappear());
     }
 
     /// <summary>

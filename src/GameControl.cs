@@ -228,6 +228,8 @@ public class GameControl : MonoBehaviour
 		curLv = PlayerPrefs.GetInt("level");
 		levelTxt.text = "Level " + (curLv + 1);
 		watchCountTotal = PlayerPrefs.GetInt("wctotal");
+		music.value = PlayerPrefs.GetFloat("bgmVolume", music.value);
+		effects.value = PlayerPrefs.GetFloat("effVolume", effects.value);
 
 		ItemFactory.CreateItems();
 		LocalizationManager.GetInstance.DoLocalization();

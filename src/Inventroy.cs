@@ -213,9 +213,8 @@ public class Inventroy : MonoBehaviour {
     {
         if (slots[index].num == 0)
         {
-            // Slot references are replaced by copies here, so the list no longer holds the
-            // original Slot objects.
-            slots[index] = pickedup.GetCopy();
+            slots[index].itemID = pickedup.itemID;
+            slots[index].num = pickedup.num;
         }
         else
         {
@@ -223,8 +222,10 @@ public class Inventroy : MonoBehaviour {
             {
                 // Dropping on a different item swaps the two: the target's slot goes back to where
                 // the pick came from.
-                slots[pickedIndex] = slots[index];
-                slots[index] = pickedup.GetCopy();
+                slots[pickedIndex].itemID = slots[index].itemID;
+                slots[pickedIndex].num = slots[index].num;
+                slots[index].itemID = pickedup.itemID;
+                slots[index].num = pickedup.num;
             }
             else
             {
@@ -318,6 +319,7 @@ public class Inventroy : MonoBehaviour {
     /// </summary>
     public void OnBackClick()
     {
+        SaveDataToJW();
         JsonWorker.SaveInventroy();
         panel.SetActive(false);
     }
