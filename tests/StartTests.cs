@@ -12,6 +12,10 @@ public class StartTests
         string dir = Play.Start();
         PlayerPrefs.SetInt("coin", 120);
         PlayerPrefs.SetInt("level", 4);
+        PlayerPrefs.SetInt("signNum", 3);
+        PlayerPrefs.DeleteKey("signData");
+        PlayerPrefs.SetInt("mdset", 1);
+        PlayerPrefs.SetInt("mdid", 2);
         Play.Start(dir);
         string screen = Play.Run("show");
         Assert.Contains("coinTxt: 120", screen);
@@ -22,6 +26,54 @@ public class StartTests
         Assert.Equal("手雷", ItemFactory.GetItem(2).shortname);
         Assert.Equal(6, Play.Gc.inventroy.slots.Count);
         Assert.Equal(25, Play.Gc.shop.slots[1].num);
+        Assert.Contains("day3 [x]", screen);
+        Assert.Contains("day4 [ ]", screen);
+        Assert.Equal("md12(Clone)", Play.Gc.player.GetChild(0).GetChild(0).name);
+        Assert.Equal(1, Play.Gc.curTheme);
         Assert.True(Play.Gc.vaCached && Play.Gc.iaLoaded);
+    }
+}
+
+public class LeaveTests
+{
+    /// <summary>
+    /// The host as its own process, fed the lines; true when it ended on them before stdin closed.
+    /// </summary>
+    static bool EndsOn(string lines)
+    {
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", typeof(Scene).Assembly.Location + " " + System.IO.Directory.CreateTempSubdirectory().FullName) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        using Process p = Process.Start(info);
+        p.StandardInput.WriteLine(lines);
+        p.StandardInput.Flush();
+        bool ended = p.WaitForExit(20000);
+        if (!ended)
+            p.Kill();
+        return ended;
+    }
+
+    [Fact]
+    public void EscapeAndTheExitButtonEndTheProgram()
+    {
+        Assert.True(EndsOn("key Escape"));
+        Assert.True(EndsOn("GameControl OnExitClick"));
+    }
+}
+
+public class HoleImageTests
+{
+    [Fact]
+    public void ImageUnderMasksDrawsOnlyOutsideThem()
+    {
+        Play.Start();
+        Play.Gc.uiIntro.SetActive(true);
+        HoleImage shade = GameObject.Find("shade").GetComponent<HoleImage>();
+        Material plain = new Material();
+        Material m = shade.GetModifiedMaterial(plain);
+        Assert.Equal((int)CompareFunction.NotEqual, m.GetInt("_StencilComp"));
+        Assert.Equal(1, m.GetInt("_Stencil"));
+        Assert.Equal(1, m.GetInt("_StencilReadMask"));
+
+        HoleImage free = new GameObject("free").AddComponent<HoleImage>();
+        Assert.Same(plain, free.GetModifiedMaterial(plain));
     }
 }
