@@ -55,7 +55,8 @@ public class Shop : MonoBehaviour
     }
 
     /// <summary>
-    /// Buys one of the chosen item when the coins cover its price and the inventory has room.
+    /// Buys one of the chosen item when the coins cover its price and the inventory has room; the
+    /// inventory is saved at once, as the coins are.
     /// </summary>
     public void OnBuyClick()
     {
@@ -66,6 +67,8 @@ public class Shop : MonoBehaviour
             {
                 gc.GetCoins(-slots[i].num);
                 gc.inventroy.AddItem(slots[i].itemID);
+                gc.inventroy.SaveDataToJW();
+                JsonWorker.SaveInventroy();
             }
         }
         ReFreshSlotShow();

@@ -67,9 +67,20 @@ public class Slot : MonoBehaviour
         GameControl.instance.inventroy.ReFreshSlotShow();
     }
 
+    /// <summary>
+    /// The equip toggle then follows the equipped item ("eqpitem") to the slot it now lies in.
+    /// </summary>
     public void OnDrop()
     {
-        GameControl.instance.inventroy.DropItem(GameControl.instance.inventroy.slots.IndexOf(this));
-        GameControl.instance.inventroy.ReFreshSlotShow();
+        Inventroy inv = GameControl.instance.inventroy;
+        inv.DropItem(inv.slots.IndexOf(this));
+        int eqp = PlayerPrefs.GetInt("eqpitem", -1);
+        Slot on = inv.slots.Find(s => s.bEquipped);
+        if (on != null && on.itemID != eqp)
+        {
+            on.equipTxt.transform.parent.GetComponent<Toggle>().isOn = false;
+            inv.FindFirstItem(eqp).equipTxt.transform.parent.GetComponent<Toggle>().isOn = true;
+        }
+        inv.ReFreshSlotShow();
     }
 }
