@@ -64,7 +64,7 @@ public class Toggle : Selectable
 
 public class Slider : Selectable
 {
-    public float value = 1;
+    public float value { get; set; } = 1;
 }
 
 public class Mask : Behaviour
