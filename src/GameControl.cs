@@ -1518,6 +1518,7 @@ public class GameControl : MonoBehaviour
 	public void OnMenuSettingClick(Transform btn)
     {
 		StartCoroutine(ButtonEffect(btn));
+		state = GameState._Setting;
 		uiSetting.SetActive(true);
 	}
 

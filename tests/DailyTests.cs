@@ -97,13 +97,13 @@ public class DailyTests
     public void SettingsMuteAndKeepVolumesForTheNextStart()
     {
         string dir = Play.Start();
-        string s = Play.Run("GameControl OnMenuSettingClick settimg\nGameControl OnSettingClick\nGameControl OnMusicMute settmusic\nGameControl OnEffectMute settsound\nshow");
+        string s = Play.Run("GameControl OnMenuSettingClick settimg\nGameControl OnMusicMute settmusic\nGameControl OnEffectMute settsound\nshow");
         Assert.Contains("uiSetting\n    music = 0.00\n    effects = 0.00\n    settmusic: Off\n    settsound: Off", s);
         s = Play.Run("GameControl OnMusicMute settmusic\nshow\nmusic value 0.3\neffects value 0.7\nGameControl OnTouchBlank\nshow");
         Assert.Contains("music = 0.50\n    effects = 0.00\n    settmusic: On", s);
         Assert.DoesNotContain("uiSetting", s.Substring(s.LastIndexOf("Canvas")));
         Play.Start(dir);
-        Assert.Contains("music = 0.30\n    effects = 0.70", Play.Run("GameControl OnSettingClick\nshow"));
+        Assert.Contains("music = 0.30\n    effects = 0.70", Play.Run("GameControl OnMenuSettingClick settimg\nshow"));
     }
 
     [Fact]

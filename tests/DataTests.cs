@@ -35,13 +35,13 @@ public class DataTests
     public void LanguageButtonsSwitchTextsAndPictures()
     {
         Play.Start();
-        string s = Play.Run("GameControl OnSettingClick\nGameControl OnSettLanClick settlan\nGameControl OnSettLanEnglishClick\nshow\nGameControl OnTouchBlank\nGameControl OnChooseClick cho\nGameControl OnBackClickSimple\nshow");
+        string s = Play.Run("GameControl OnMenuSettingClick settimg\nGameControl OnSettLanClick settlan\nGameControl OnSettLanEnglishClick\nshow\nGameControl OnTouchBlank\nGameControl OnChooseClick cho\nGameControl OnBackClickSimple\nshow");
         Assert.Contains("settlan: English", s);
         Assert.Contains("titleimg [titlesp1]\n    beginBtn: Start", s);
         Assert.Equal("Grenade", ItemFactory.GetItem(2).name);
         Assert.Equal(new[] { "Cubey Default skin", "Red 200 coins to unlock", "Blue Reach level 3", "Green Watch 1 videos to unlock", "Goldie Sign in 1 days to unlock" },
             Enumerable.Range(0, 5).Select(i => JsonWorker.GetModelBySetId(0, i)).Select(m => m.Name + " " + m.Description));
-        s = Play.Run("GameControl OnSettingClick\nGameControl OnSettLanChineseClick\nshow");
+        s = Play.Run("GameControl OnMenuSettingClick settimg\nGameControl OnSettLanChineseClick\nshow");
         Assert.Contains("settlan: 中文", s);
         Assert.Contains("titleimg [titlesp0]", s);
         Assert.Equal("手雷", ItemFactory.GetItem(2).name);
