@@ -152,6 +152,8 @@ public static class Scene
             Find(root, name).gameObject.AddComponent<Button>();
         }
         Find(root, "butlabel").gameObject.AddComponent<Text>().text = "Draw";
+        gc.settmusic.text = "On";
+        gc.settsound.text = "On";
         gc.music.value = 0.5f;
         gc.dropInterval = 0.25f;
 
@@ -179,6 +181,7 @@ public static class Scene
         {
             GameObject sector = Make("sector" + i, gc.drawModule.wheel, typeof(Image));
             GameObject number = Make("sector" + i + "num", sector.transform, typeof(DisplayNumber));
+            number.GetComponent<DisplayNumber>().bSwitch = true;
             for (int d = 0; d < 3; d++)
             {
                 Make("sector" + i + "digit" + d, number.transform, typeof(Image));
@@ -437,24 +440,34 @@ public static class Scene
             GameObject go = GameObject.Find(w[0]);
             if (go == null)
                 return "no active object " + w[0] + "\n";
-            foreach (Component c in go.GetComponents<Component>())
+            foreach (string name in w.Length > 2 ? new[] { w[0], w[2] } : new[] { w[0] })
             {
-                MethodInfo m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == w[1] && x.GetParameters().Length == w.Length - 2);
-                PropertyInfo p = c.GetType().GetProperty(w[1]);
-                if (m != null)
+                Selectable control = GameObject.Find(name) == null ? null : GameObject.Find(name).GetComponent<Selectable>();
+                if (control != null && !control.interactable)
+                    return name + " takes no clicks\n";
+            }
+            // As Unity's event system does, the event goes up to the nearest object that handles it.
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                foreach (Component c in t.gameObject.GetComponents<Component>())
                 {
-                    m.Invoke(c, w.Length > 2 ? new[] { Arg(m.GetParameters()[0].ParameterType, w[2]) } : null);
+                    MethodInfo m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == w[1] && x.GetParameters().Length == w.Length - 2);
+                    PropertyInfo p = c.GetType().GetProperty(w[1]);
+                    if (m != null)
+                    {
+                        m.Invoke(c, w.Length > 2 ? new[] { Arg(m.GetParameters()[0].ParameterType, w[2]) } : null);
+                    }
+                    else if (p != null && p.CanWrite && w.Length == 3)
+                    {
+                        p.SetValue(c, Arg(p.PropertyType, w[2]));
+                    }
+                    else
+                    {
+                        continue;
+                    }
+                    Engine.Frame();
+                    return "";
                 }
-                else if (p != null && p.CanWrite && w.Length == 3)
-                {
-                    p.SetValue(c, Arg(p.PropertyType, w[2]));
-                }
-                else
-                {
-                    continue;
-                }
-                Engine.Frame();
-                return "";
             }
             return "no " + w[1] + " on " + w[0] + "\n";
         }

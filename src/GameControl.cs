@@ -2000,7 +2000,7 @@ public class GameControl : MonoBehaviour
 	/// </summary>
 	public void GetPresentDetail(out int presid, out int presnum)
     {
-		if (presCountToday < 4)
+		if (presCountToday < 5)
         {
 			int rand = UnityEngine.Random.Range(0, 6);
 			switch (rand)

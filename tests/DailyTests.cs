@@ -24,7 +24,7 @@ public class DailyTests
     public void SignInOpensOnANewDayAndAfterTheLastTutorial()
     {
         string dir = Day(1, ("level", 3), ("signNum", 2));
-        string s = Play.Run("signmodule OnGetClick\nshow");
+        string s = Play.Run("getBtn OnGetClick\nshow");
         Assert.Contains("getBtn (off)\n    day1 [x]\n    day2 [x]\n    day3 [x]\n    day4 [ ]", s);
         Assert.Contains("coinTxt: 200", s);
         PlayerPrefs.SetInt("level", 2);
@@ -46,19 +46,20 @@ public class DailyTests
         string open = "GameControl OnMenuDrawClick menuDrawImg\nshow";
         string wheel = Wheel(Play.Run(open));
         Assert.Equal(wheel, Wheel(Play.Run("drawModule OnCloseClick\n" + open)));
-        string s = Play.Run("drawModule OnDrawClick\nshow");
+        string s = Play.Run("but OnDrawClick\nshow");
         Transform sector = Play.Gc.drawModule.wheel.GetChild((int)Math.Round(Play.Gc.drawModule.wheel.localEulerAngles.z / 45) % 8);
         string sp = sector.GetComponent<Image>().sprite.name;
         int id = sp[8] - '0', had = Have(id);
         Assert.Contains("getItem [" + sp + "]", s);
         Assert.Contains("but (off)\n        butlabel: Draw\n        drawCountdownTxt_draw: 5:00", s);
+        Assert.Contains("but takes no clicks", Play.Run("but OnDrawClick"));
         Assert.DoesNotContain("getItem", Play.Run("wait 120\nshow"));
         Assert.True(Have(id) > had);
         Assert.NotEqual(wheel, Wheel(Play.Run("drawModule OnCloseClick\n" + open)));
         s = Play.Run("wait 18000\nshow");
         Assert.Contains("but\n", s);
         Assert.Contains("menuDrawImg []\n", s);
-        s = Play.Run("drawModule OnDrawClick\ndrawModule OnCloseClick\n" + open);
+        s = Play.Run("but OnDrawClick\ndrawModule OnCloseClick\n" + open);
         Assert.Contains("menuDrawImg [] grey", s);
         Assert.DoesNotContain("panel", s);
     }
@@ -71,6 +72,7 @@ public class DailyTests
         {
             string s = Play.Run("GameControl OnPresClick presBtn\nshow");
             int id = Play.Gc.presid, n = Play.Gc.presnum, had = Have(id);
+            Assert.Equal(k == 5, id == 1 || n == 2 || n == 200);
             Assert.Contains($"presCountdownTxt_menu: {k}:00", s);
             Assert.Contains($"uiPresent\n    presItem [itemimgs{id}]\n    presNum: X{n}\n    doubleBtn\n  ", s);
             Assert.Contains("skipBtn", Play.Run("wait 300\nshow"));
