@@ -147,7 +147,7 @@ public static class Scene
         Find(root, "menuDrawImg").localPosition = new Vector3(800, -300, 0);
         gc.mist_left.localPosition = new Vector3(-450, 0, 0);
         gc.mist_right.localPosition = new Vector3(450, 0, 0);
-        foreach (string name in new[] { "presBtn", "presBtn_sum", "but", "cho", "ulc", "beginBtn" })
+        foreach (string name in new[] { "presBtn", "presBtn_sum", "but", "cho", "ulc", "beginBtn", "sumDouble" })
         {
             Find(root, name).gameObject.AddComponent<Button>();
         }
