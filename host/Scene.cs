@@ -225,7 +225,9 @@ public static class Scene
         GameObject floor = Make("floor", prefabs, typeof(FloorScript), typeof(Rigidbody), typeof(BoxCollider));
         floor.GetComponent<Rigidbody>().isKinematic = true;
         floor.GetComponent<Rigidbody>().useGravity = false;
-        floor.GetComponent<BoxCollider>().size = new Vector3(1.6f, 0.2f, 0.9f);
+        // The row's box spans the tunnel, so the player touches the row at every turn.
+        floor.GetComponent<BoxCollider>().center = new Vector3(0, 2, 0);
+        floor.GetComponent<BoxCollider>().size = new Vector3(4, 4, 0.9f);
         Vector3[] lanes = { new Vector3(0, 0, 0), new Vector3(2, 2, 0), new Vector3(0, 4, 0), new Vector3(-2, 2, 0) };
         for (int j = 0; j < 4; j++)
         {

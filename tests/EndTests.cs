@@ -66,7 +66,7 @@ public class EndTests
     public void WinSavesAndPlaysTheNextLevelThenLeadsThroughTheMenuSteps()
     {
         Lv(0);
-        string s = Play.Run("GameControl OnBeginClick\nwait 460\nshow");
+        string s = Play.Run("GameControl OnBeginClick\nGameControl OnGamingTouch\nwait 460\nshow");
         Assert.Equal(_Wining, Play.Gc.state);
         Assert.Contains("winNext", s);
         Assert.Contains("coinTxt: 21", s);
