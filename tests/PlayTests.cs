@@ -90,10 +90,11 @@ public class PlayTests
         for (int k = 0; k < 6; k++)
         {
             Lv(2, "0000.0", "0000.0", "0000.0", "4000.0");
-            JsonWorker.tracks[1].Tracks = new int[100];
+            JsonWorker.tracks[1].Tracks = new int[100]; // level index 2's second segment stays empty
             Play.Run("GameControl OnBeginClick");
             Row(3).GetChild(0).GetChild(0).GetComponent<TrapScript>().type = (TrapScript.TrapType)k;
             Play.Run("wait 30\nGameControl OnGamingTouch\nwait 30");
+            // forward +3, backward -3, dead stops, freeze and mist run on, speed runs at 10
             float[] z = { 8.08f, 2.08f, 2.33f, 5.08f, 5.08f, 7.83f };
             Assert.Equal(z[k], Z, 2);
             Assert.Equal(k == 4 ? 1 : 0, Play.Gc.rotCount);
@@ -121,6 +122,8 @@ public class PlayTests
     [Fact]
     public void EquippedItemsClearWallsDrawCoinsOrProtect()
     {
+        // grenade: dies at the second wall; excavator: at the next segment's first; magnet: at the
+        // first, with the top lane's coin; pan: still running after 6 s; ghost: dies after 5 s
         float[] zAt = { 9.42f, 26.42f, 6.42f, 30.08f, 26.42f };
         for (int id = 2; id < 7; id++)
         {
