@@ -571,6 +571,7 @@ public class GameControl : MonoBehaviour
 		rotCount = 0;
 		rotTxt.text = rotCount.ToString();
 		retryCount = 0;
+		sumDouble.GetComponent<Button>().interactable = true;
 
 		curTrack = 0;
 		LoadLevel(curLv);

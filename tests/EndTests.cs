@@ -60,6 +60,8 @@ public class EndTests
         Assert.Contains("coinTxt: 12", s);
         Assert.Contains("sumDouble (off)", s);
         Assert.Equal(12, PlayerPrefs.GetInt("coin"));
+        s = Play.Run("GameControl OnBackClick\nGameControl OnBeginClick\nGameControl OnGamingTouch\nwait 150\nGameControl OnDieSkipClick\nshow");
+        Assert.Contains("sumDouble\n", s);
     }
 
     [Fact]
