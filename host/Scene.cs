@@ -82,9 +82,9 @@ public static class Scene
         canvas.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
         Transform world = Make("World", root).transform;
 
-        // The tunnel turns about its axis through (0, 2); the player runs on the bottom lane.
+        // The tunnel turns about its axis x = y = 0, where GameControl places segments; the player
+        // runs on the bottom lane at y -2.
         GameObject race = Make("raceTrack", world, typeof(Animation));
-        race.transform.position = new Vector3(0, 2, 0);
         gc.raceTrack = race.transform;
         gc.floorAnim = race.GetComponent<Animation>();
         for (int k = 1; k <= 4; k++)
@@ -107,6 +107,7 @@ public static class Scene
         player.tag = "Player";
         player.transform.position = new Vector3(0, 0.5f, 0);
         player.GetComponent<Rigidbody>().useGravity = false;
+        player.GetComponent<BoxCollider>().center = new Vector3(0, -2, 0);
         player.GetComponent<BoxCollider>().size = new Vector3(0.8f, 1, 0.8f);
         PlayerScript ps = Own<PlayerScript>(player);
         ps.anim = player.GetComponent<Animation>();
@@ -155,7 +156,9 @@ public static class Scene
         gc.settmusic.text = "On";
         gc.settsound.text = "On";
         gc.music.value = 0.5f;
-        gc.dropInterval = 0.25f;
+        // Rows drop slower than the player runs (0.2 s a row), so a player who taps at once clears
+        // every trick row of the shipped tracks; the worst, late in level 49, needs 0.27 s.
+        gc.dropInterval = 0.3f;
 
         Inventroy inv = gc.inventroy;
         inv.panel = inv.gameObject;
@@ -229,9 +232,8 @@ public static class Scene
         floor.GetComponent<Rigidbody>().isKinematic = true;
         floor.GetComponent<Rigidbody>().useGravity = false;
         // The row's box spans the tunnel, so the player touches the row at every turn.
-        floor.GetComponent<BoxCollider>().center = new Vector3(0, 2, 0);
         floor.GetComponent<BoxCollider>().size = new Vector3(4, 4, 0.9f);
-        Vector3[] lanes = { new Vector3(0, 0, 0), new Vector3(2, 2, 0), new Vector3(0, 4, 0), new Vector3(-2, 2, 0) };
+        Vector3[] lanes = { new Vector3(0, -2, 0), new Vector3(2, 0, 0), new Vector3(0, 2, 0), new Vector3(-2, 0, 0) };
         for (int j = 0; j < 4; j++)
         {
             Transform lane = Make("lane" + j, floor.transform).transform;
@@ -266,8 +268,9 @@ public static class Scene
         Resources.prefabs["Turn_CCW"] = Make("Turn_CCW", prefabs, typeof(SpriteRenderer));
         Resources.prefabs["Turn_CW"] = Make("Turn_CW", prefabs, typeof(SpriteRenderer));
         Resources.prefabs["ShowTrickNum"] = Make("ShowTrickNum", prefabs, typeof(SpriteRenderer));
-        GameObject bomb = Box(Make("ItemBomb", prefabs, typeof(ItemBomb), typeof(Rigidbody)), 0, new Vector3(0.5f, 0.5f, 0.5f));
-        GameObject bull = Box(Make("ItemBull", prefabs, typeof(ItemBull), typeof(ItemBullRun), typeof(Rigidbody)), 0, new Vector3(1.4f, 1, 0.8f));
+        // Items start at the player's place and, as its collider, sit in the bottom lane.
+        GameObject bomb = Box(Make("ItemBomb", prefabs, typeof(ItemBomb), typeof(Rigidbody)), -2, new Vector3(0.5f, 0.5f, 0.5f));
+        GameObject bull = Box(Make("ItemBull", prefabs, typeof(ItemBull), typeof(ItemBullRun), typeof(Rigidbody)), -2, new Vector3(1.4f, 1, 0.8f));
         bull.GetComponent<ItemBullRun>().wheels = new[] { Make("wheel0", bull.transform).transform, Make("wheel1", bull.transform).transform };
         foreach (GameObject item in new[] { bomb, bull })
         {
@@ -490,7 +493,8 @@ public static class Scene
 
     /// <summary>
     /// The renderer's stand-in: every active object under the canvas, with its text, sprite,
-    /// fill, colour, toggle and slider state, and "(off)" for a control that takes no clicks.
+    /// fill, stencil test, colour, toggle and slider state, and "(off)" for a control that takes
+    /// no clicks.
     /// </summary>
     static void Show(Transform t, int depth, StringBuilder sb)
     {
@@ -503,6 +507,11 @@ public static class Scene
             sb.Append(": ").Append(text.text == null ? "" : text.text.Replace("\n", "\\n"));
         if (img != null && img.enabled)
             sb.Append(" [").Append(img.sprite == null ? "" : img.sprite.name).Append(img.fillAmount < 1 ? " " + img.fillAmount.ToString("0.00") : "").Append("]");
+        // As Unity's renderer does, the image is asked for its material; a stencil test shows as
+        // its compare function.
+        Material mat = img != null && img.enabled ? img.GetModifiedMaterial(img.material) : null;
+        if (mat != null && mat.GetInt("_StencilComp") != 0)
+            sb.Append(' ').Append((UnityEngine.Rendering.CompareFunction)mat.GetInt("_StencilComp"));
         if (img != null && img.color != Color.white)
             sb.Append(" grey");
         if (t.GetComponent<Toggle>() != null)

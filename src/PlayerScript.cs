@@ -5,7 +5,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The runner. It moves forward at speed while _Normal, with the camera following, and acts on
-/// what it touches: walls, trick walls, doors, traps and the finish row tagged "over".
+/// what it touches: walls, trick walls, doors, traps and the finish row tagged "over". It falls
+/// when the floor under it has dropped.
 /// </summary>
 public class PlayerScript : MonoBehaviour
 {
@@ -46,6 +47,16 @@ public class PlayerScript : MonoBehaviour
 
     void Update()
     {
+        // Rows drop from the back, oldest first; once the row under the player is gone, it falls.
+        GameControl gc = GameControl.instance;
+        if (gc.state == GameControl.GameState._Playing && (state == PlayerState._Normal || state == PlayerState._Stop))
+        {
+            Transform bases = gc.raceTrack.GetChild(0);
+            if (bases.childCount == 0 || bases.GetChild(0).position.z > transform.position.z + 0.5f)
+            {
+                Die();
+            }
+        }
         // The camera moves with the player, so it stops whenever the player does.
         Vector3 v = state == PlayerState._Normal ? new Vector3(0, 0, speed) : Vector3.zero;
         GetComponent<Rigidbody>().velocity = v;
@@ -273,18 +284,23 @@ public class PlayerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Saves the next level; winning level index 1 opens the tutorial's page 2 on the result screen.
+    /// Saves the next level; winning level index 1 at the tutorial's step 2 opens its page 2 on the
+    /// result screen.
     /// </summary>
     void Win()
     {
         GameControl gc = GameControl.instance;
         state = PlayerState._Win;
-        gc.curLv++;
+        // After the last level, the last level is played again.
+        if (gc.curLv + 1 < JsonWorker.levels.Count)
+        {
+            gc.curLv++;
+        }
         PlayerPrefs.SetInt("level", gc.curLv);
         gc.PlayVictoryAu();
         gc.state = GameControl.GameState._Wining;
         gc.SetGObyState();
-        if (gc.curLv == 2)
+        if (gc.curLv == 2 && PlayerPrefs.GetInt("intro") == 2)
         {
             gc.uiIntro.SetActive(true);
         }

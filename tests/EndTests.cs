@@ -86,6 +86,16 @@ public class EndTests
     }
 
     [Fact]
+    public void WinningTheLastLevelPlaysItAgain()
+    {
+        Lv(1);
+        JsonWorker.levels.RemoveRange(2, JsonWorker.levels.Count - 2);
+        Play.Run("GameControl OnBeginClick\nwait 460\nGameControl OnNextLevelClick");
+        Assert.Equal(1, PlayerPrefs.GetInt("level"));
+        Assert.Equal(_Playing, Play.Gc.state);
+    }
+
+    [Fact]
     public void BackToTheMenuFromTheResultAndThePauseMenu()
     {
         Lv(3, No, No, No, Wall);

@@ -17,8 +17,8 @@ public class PlayTests
         Assert.Equal(12.58, Camera.main.transform.position.z, 2);
         Assert.Contains("clock_new: 12", s);
         Assert.Contains("progress [ 0.21]", s);
-        Assert.Equal(10, Row(0).position.z);
-        Assert.Equal(59, Row(49).position.z);
+        Assert.Equal(8, Row(0).position.z);
+        Assert.Equal(59, Row(51).position.z);
     }
 
     [Fact]
@@ -33,6 +33,14 @@ public class PlayTests
         Assert.Equal(0, Play.Gc.raceTrack.localEulerAngles.z, 2);
         Assert.Contains("rotTxt: 2", s);
         Assert.Equal(20, GameObject.Find("Turn_CW(Clone)").transform.position.z);
+    }
+
+    [Fact]
+    public void SegmentsBuiltAfterATurnLineUpWithTheTurnedTunnel()
+    {
+        Lv(3, "0000.0", "0000.0", "0000.0", "2000.0");
+        Play.Run("GameControl OnBeginClick\nGameControl OnGamingTouch\nwait 800");
+        Assert.Equal(GameControl.GameState._Wining, Play.Gc.state);
     }
 
     [Fact]
@@ -66,6 +74,18 @@ public class PlayTests
     }
 
     [Fact]
+    public void StandingAtATrickRowFallsWhenItsFloorDrops()
+    {
+        Lv(3, "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.3", "0000.0", "0000.0", "2222.0");
+        Play.Run("GameControl OnBeginClick\nwait 180\nGameControl OnGamingTouch");
+        Assert.Equal(GameControl.GameState._DyingPre, Play.Gc.state);
+        Assert.Equal(5.42, Play.Player.diePosZ, 2);
+        Play.Run("GameControl OnRetryClick\nwait 120");
+        Assert.Equal(_Normal, Play.Player.state);
+        Assert.True(Z > 13);
+    }
+
+    [Fact]
     public void DoorTurnsTheCameraClearsRowsAndPausesForTheTransition()
     {
         Lv(3, "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "3000.0", "0000.0", "2000.0");
@@ -94,14 +114,15 @@ public class PlayTests
             Play.Run("GameControl OnBeginClick");
             Row(3).GetChild(0).GetChild(0).GetComponent<TrapScript>().type = (TrapScript.TrapType)k;
             Play.Run("wait 30\nGameControl OnGamingTouch\nwait 30");
-            // forward +3, backward -3, dead stops, freeze and mist run on, speed runs at 10
-            float[] z = { 8.08f, 2.08f, 2.33f, 5.08f, 5.08f, 7.83f };
+            // forward +3, backward -3 off the floor and falls, dead stops, freeze and mist run on,
+            // speed runs at 10
+            float[] z = { 8.08f, -0.67f, 2.33f, 5.08f, 5.08f, 7.83f };
             Assert.Equal(z[k], Z, 2);
             Assert.Equal(k == 4 ? 1 : 0, Play.Gc.rotCount);
             Assert.Equal(k == 4 ? 0 : -450, Play.Gc.mist_left.localPosition.x);
-            Assert.Equal(k == 2 ? GameControl.GameState._DyingPre : GameControl.GameState._Playing, Play.Gc.state);
+            Assert.Equal(k == 1 || k == 2 ? GameControl.GameState._DyingPre : GameControl.GameState._Playing, Play.Gc.state);
             Play.Run("wait 230\nGameControl OnGamingTouch");
-            Assert.Equal(k == 2 ? 0 : k == 4 ? 2 : 1, Play.Gc.rotCount);
+            Assert.Equal(k == 1 || k == 2 ? 0 : k == 4 ? 2 : 1, Play.Gc.rotCount);
             Assert.Equal(-450, Play.Gc.mist_left.localPosition.x);
         }
     }
@@ -147,6 +168,7 @@ public class PlayTests
             string s = Play.Run($"GameControl OnBeginClick\nwait {frames}\nshow");
             float z = Z;
             Assert.Contains("  page" + page, s);
+            Assert.Contains("shade [] NotEqual", s);
             Assert.Equal(0, Time.timeScale);
             Play.Run("wait 30");
             Assert.Equal(z, Z);
