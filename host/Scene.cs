@@ -506,12 +506,14 @@ public static class Scene
         if (text != null)
             sb.Append(": ").Append(text.text == null ? "" : text.text.Replace("\n", "\\n"));
         if (img != null && img.enabled)
+        {
             sb.Append(" [").Append(img.sprite == null ? "" : img.sprite.name).Append(img.fillAmount < 1 ? " " + img.fillAmount.ToString("0.00") : "").Append("]");
-        // As Unity's renderer does, the image is asked for its material; a stencil test shows as
-        // its compare function.
-        Material mat = img != null && img.enabled ? img.GetModifiedMaterial(img.material) : null;
-        if (mat != null && mat.GetInt("_StencilComp") != 0)
-            sb.Append(' ').Append((UnityEngine.Rendering.CompareFunction)mat.GetInt("_StencilComp"));
+            // As Unity's renderer does, the image is asked for its material; a stencil test shows
+            // as its compare function.
+            Material mat = img.GetModifiedMaterial(img.material);
+            if (mat != null && mat.GetInt("_StencilComp") != 0)
+                sb.Append(' ').Append((UnityEngine.Rendering.CompareFunction)mat.GetInt("_StencilComp"));
+        }
         if (img != null && img.color != Color.white)
             sb.Append(" grey");
         if (t.GetComponent<Toggle>() != null)
