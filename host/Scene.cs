@@ -107,8 +107,10 @@ public static class Scene
         player.tag = "Player";
         player.transform.position = new Vector3(0, 0.5f, 0);
         player.GetComponent<Rigidbody>().useGravity = false;
-        player.GetComponent<BoxCollider>().center = new Vector3(0, -2, 0);
-        player.GetComponent<BoxCollider>().size = new Vector3(0.8f, 1, 0.8f);
+        // The box runs from the bottom lane up to just under the player's place, where the magnet
+        // draws coins, short of the top lane's doors (y 0.4) and between the side lanes' (x 0.4).
+        player.GetComponent<BoxCollider>().center = new Vector3(0, -1.35f, 0);
+        player.GetComponent<BoxCollider>().size = new Vector3(0.6f, 2.3f, 0.8f);
         PlayerScript ps = Own<PlayerScript>(player);
         ps.anim = player.GetComponent<Animation>();
         gc.player = player.transform;
@@ -268,8 +270,9 @@ public static class Scene
         Resources.prefabs["Turn_CCW"] = Make("Turn_CCW", prefabs, typeof(SpriteRenderer));
         Resources.prefabs["Turn_CW"] = Make("Turn_CW", prefabs, typeof(SpriteRenderer));
         Resources.prefabs["ShowTrickNum"] = Make("ShowTrickNum", prefabs, typeof(SpriteRenderer));
-        // Items start at the player's place and, as its collider, sit in the bottom lane.
-        GameObject bomb = Box(Make("ItemBomb", prefabs, typeof(ItemBomb), typeof(Rigidbody)), -2, new Vector3(0.5f, 0.5f, 0.5f));
+        // The excavator starts at the player's place and, as its collider, sits in the bottom lane;
+        // the grenade spins about its own centre, so it starts in the bottom lane.
+        GameObject bomb = Box(Make("ItemBomb", prefabs, typeof(ItemBomb), typeof(Rigidbody)), 0, new Vector3(0.5f, 0.5f, 0.5f));
         GameObject bull = Box(Make("ItemBull", prefabs, typeof(ItemBull), typeof(ItemBullRun), typeof(Rigidbody)), -2, new Vector3(1.4f, 1, 0.8f));
         bull.GetComponent<ItemBullRun>().wheels = new[] { Make("wheel0", bull.transform).transform, Make("wheel1", bull.transform).transform };
         foreach (GameObject item in new[] { bomb, bull })

@@ -121,7 +121,7 @@ public class PlayerScript : MonoBehaviour
         switch (itm.func)
         {
             case Item.Func._EXPLO:
-                Instantiate(Resources.Load<GameObject>("ItemBomb"), transform.position, Quaternion.identity);
+                Instantiate(Resources.Load<GameObject>("ItemBomb"), transform.position + new Vector3(0, -2, 0), Quaternion.identity);
                 break;
             case Item.Func._BULDZ:
                 Instantiate(Resources.Load<GameObject>("ItemBull"), transform.position, Quaternion.identity);
@@ -175,6 +175,8 @@ public class PlayerScript : MonoBehaviour
         }
         else if (other.GetComponent<TrapScript>() != null)
         {
+            // A trap acts once, though a backward trap is run over again.
+            other.enabled = false;
             OnTrap(other.GetComponent<TrapScript>().type);
         }
     }

@@ -125,6 +125,13 @@ public class PlayTests
             Assert.Equal(k == 1 || k == 2 ? 0 : k == 4 ? 2 : 1, Play.Gc.rotCount);
             Assert.Equal(-450, Play.Gc.mist_left.localPosition.x);
         }
+        // a backward trap on rows still standing acts once: the player runs over it and goes on
+        Lv(2, "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "0000.0", "4000.0");
+        Play.Run("GameControl OnBeginClick");
+        Row(15).GetChild(0).GetChild(0).GetComponent<TrapScript>().type = TrapScript.TrapType._Backward;
+        Play.Run("wait 240");
+        Assert.Equal(17, Z, 1);
+        Assert.Equal(GameControl.GameState._Playing, Play.Gc.state);
     }
 
     [Fact]
@@ -143,18 +150,20 @@ public class PlayTests
     [Fact]
     public void EquippedItemsClearWallsDrawCoinsOrProtect()
     {
-        // grenade: dies at the second wall; excavator: at the next segment's first; magnet: at the
-        // first, with the top lane's coin; pan: still running after 6 s; ghost: dies after 5 s
+        // grenade: passes the top lane's wall and dies at the second bottom one; excavator: at the
+        // next segment's first; magnet: at the first, with the top lane's coin at once; pan: still
+        // running after 6 s; ghost: dies after 5 s
         float[] zAt = { 9.42f, 26.42f, 6.42f, 30.08f, 26.42f };
         for (int id = 2; id < 7; id++)
         {
-            Lv(3, "0000.0", "0000.0", "0010.0", "0000.0", "0000.0", "0000.0", "0000.0", "2000.0", "0000.0", "0000.0", "2000.0");
+            Lv(3, "0000.0", "0000.0", "0010.0", "0000.0", "0020.0", "0000.0", "0000.0", "2000.0", "0000.0", "0000.0", "2000.0");
             Play.Gc.inventroy.AddItem(id, 2);
             PlayerPrefs.SetInt("eqpitem", id);
             Assert.Contains("itemNum: 1", Play.Run("GameControl OnBeginClick\nplayer OnItemClick\nshow"));
-            Play.Run("wait 360");
-            Assert.Equal(zAt[id - 2], Z, 2);
+            Play.Run("wait 60");
             Assert.Equal(id == 4 ? 1 : 0, Play.Gc.coinNum);
+            Play.Run("wait 300");
+            Assert.Equal(zAt[id - 2], Z, 2);
         }
     }
 
