@@ -628,7 +628,7 @@ public class GameControl : MonoBehaviour
 		// A death in the first 3 units of a segment also restores the previous segment, with only
 		// its last 5 rows kept so there is floor behind the player. For example, diePos 41
 		// rebuilds segment 1 at z 20, keeping rows 15–19.
-		if (diePos > 20 && diePos % 20 < 3)
+		if (diePos >= 20 && diePos % 20 < 3)
 		{
 			List<JsonWorker.TrackData> lastDifficList = JsonWorker.GetTracks(JsonWorker.levels[curLv].LvData[diePos / 20 - 1]);
 			Transform lastTrack = CreateTrack(lastDifficList[curLvTrackIndex[diePos / 20 - 1]]);
@@ -1201,7 +1201,7 @@ public class GameControl : MonoBehaviour
 					{
 						dieCount = 0;
 						exampleAD.ShowInterAd();
-						OnIaDismiss += BackToMenu;
+						OnIaDismiss = BackToMenu;
 					}
 					else
 					{
@@ -1454,6 +1454,7 @@ public class GameControl : MonoBehaviour
 		state = GameState._Playing;
 		ResetData();
 		SetGObyState();
+		HideTestbin();
 		player.GetComponent<PlayerScript>().anim.wrapMode = WrapMode.Default;
 		bIaPlayedonNothing = false;
 		exampleAD.DisposeInter();
@@ -1804,7 +1805,7 @@ public class GameControl : MonoBehaviour
 	{
 		for (int i = 0; i < testbin.transform.childCount; i++)
 		{
-			testbin.transform.GetChild(i).gameObject.SetActive(false);
+			Destroy(testbin.transform.GetChild(i).gameObject);
 		}
 	}
 

@@ -139,7 +139,8 @@ public class Inventroy : MonoBehaviour {
             if (empslot != null)
             {
                 empslot.itemID = id;
-                empslot.num = num;
+                empslot.num = System.Math.Min(num, maxStack);
+                AddItem(id, num - maxStack);
             }
         }
         else

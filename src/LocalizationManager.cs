@@ -35,8 +35,8 @@ public class LocalizationManager : MonoBehaviour {
     private static Dictionary<string, List<String>> dic;
 
     /// <summary>
-    /// A line with fewer than two '=' signs throws, and a repeated key makes Add throw, so the
-    /// table must be well formed.
+    /// Blank lines are skipped. Any other line with fewer than two '=' signs throws, and a
+    /// repeated key makes Add throw, so the table must be well formed.
     /// </summary>
     void Awake()
     {
@@ -45,9 +45,7 @@ public class LocalizationManager : MonoBehaviour {
 
         foreach (string str in lines)
         {
-            // Split never returns null entries, so this check always passes; empty lines still
-            // reach the parsing below.
-            if (str != null)
+            if (!string.IsNullOrWhiteSpace(str))
             {
                 string[] str2 = str.Split('=');
                 List<String> list = new List<string>

@@ -31,6 +31,10 @@ public class StartTests
         Assert.Equal("md12(Clone)", Play.Gc.player.GetChild(0).GetChild(0).name);
         Assert.Equal(1, Play.Gc.curTheme);
         Assert.True(Play.Gc.vaCached && Play.Gc.iaLoaded);
+        // The table as a text file often is: blank lines between entries and a closing newline.
+        Resources.prefabs["Localization"] = new TextAsset(Resources.Load<TextAsset>("Localization").text.Replace("\n", "\n\n") + "\n");
+        new GameObject("table").AddComponent<LocalizationManager>();
+        Assert.Equal("开始", LocalizationManager.GetInstance.GetValue("begin"));
     }
 }
 
