@@ -107,7 +107,7 @@ public class GameControl : MonoBehaviour
 	public Animation floorAnim;
 	private int rotateIndex;
 
-	private float camaraSpeed;
+	private float cameraSpeed;
 
 	public Transform[] trackElement;
 	public Transform[] walls;
@@ -429,7 +429,7 @@ public class GameControl : MonoBehaviour
 	private void Initialize()
 	{
 		state = GameState._Preparing;
-		camaraSpeed = player.GetComponent<PlayerScript>().speed_normal;
+		cameraSpeed = player.GetComponent<PlayerScript>().speed_normal;
 		InitOwnedSkins();
 		InitUsingSkin();
 		SetGObyState();
@@ -462,26 +462,26 @@ public class GameControl : MonoBehaviour
 	/// </summary>
 	private void InitUsingSkin()
 	{
-		int Sets = PlayerPrefs.GetInt("mdset", 0);
-		int Id = PlayerPrefs.GetInt("mdid", 0);
-		cs.mdUsing_id = Id;
-		cs.mdUsing_set = Sets;
-		if (Sets != 0 || Id != 0)
+		int set = PlayerPrefs.GetInt("mdset", 0);
+		int id = PlayerPrefs.GetInt("mdid", 0);
+		cs.mdUsing_id = id;
+		cs.mdUsing_set = set;
+		if (set != 0 || id != 0)
 		{
-			if (Sets != 0)
+			if (set != 0)
 			{
-				bs.deltaIndex = Sets;
+				bs.deltaIndex = set;
 				bs.SetSlotsByDeltaIndex();
 			}
-			if (Id != 0)
+			if (id != 0)
 			{
-				cs.deltaIndex = Id;
+				cs.deltaIndex = id;
 				cs.SetSlotsByDeltaIndex();
 			}
 			cs.AddMdByNum();
 			Destroy(player.GetChild(0).GetChild(0).gameObject);
 			Instantiate(cs.playerModels[cs.modNum[2]], player.GetChild(0));
-			bs.SetCustoms(Sets);
+			bs.SetCustoms(set);
 		}
 	}
 
@@ -591,7 +591,7 @@ public class GameControl : MonoBehaviour
 		curCR = cameraRotations[curCRindex];
 		Camera.main.transform.rotation = curCR;
 		Camera.main.transform.position = player.position - Camera.main.transform.forward * cameraDistance;
-		Camera.main.transform.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, camaraSpeed);
+		Camera.main.transform.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, cameraSpeed);
 	}
 
 	/// <summary>
@@ -732,7 +732,7 @@ public class GameControl : MonoBehaviour
 		GameObject go = new GameObject("track" + data.Difficulty);
 		for (int i = 0; i < 20; i++)
 		{
-			Transform floor = Instantiate(trackElement[0] as Transform, new Vector3(0, 0, i), Quaternion.identity, go.transform);
+			Transform floor = Instantiate(trackElement[0], new Vector3(0, 0, i), Quaternion.identity, go.transform);
 			floor.GetComponent<FloorScript>().zPos = i;
 			// A positive trick count turns the row into four trick walls showing that number. The
 			// sprite index assumes numberSp covers every count used.
@@ -1055,13 +1055,11 @@ public class GameControl : MonoBehaviour
 			List<WallScript> tnw = player.GetComponent<PlayerScript>().trickNumWalls;
 			for (int i = 0; i < tnw.Count; i++)
 			{
-				WallScript item = tnw[i];
 				// Each rotation counts every active trick wall down by one. At zero, all four
 				// walls of the row shrink away and the countdown stops.
-				int trickNum = --item.trickNum;
-				int num = trickNum;
-				tnw[i].showTrickNum.GetComponent<SpriteRenderer>().sprite = numberSp[num];
-				if (num == 0)
+				int trickNum = --tnw[i].trickNum;
+				tnw[i].showTrickNum.GetComponent<SpriteRenderer>().sprite = numberSp[trickNum];
+				if (trickNum == 0)
 				{
 					for (int j = 0; j < 4; j++)
 					{
@@ -1081,13 +1079,11 @@ public class GameControl : MonoBehaviour
 		{
 			rotateIndex++;
 			rotateIndex %= 4;
-			string name = "rotateCCW" + (rotateIndex + 1);
-			floorAnim.Play(name);
+			floorAnim.Play("rotateCCW" + (rotateIndex + 1));
 		}
 		else
 		{
-			string name = "rotateCW" + (rotateIndex + 1);
-			floorAnim.Play(name);
+			floorAnim.Play("rotateCW" + (rotateIndex + 1));
 			rotateIndex += 3;
 			rotateIndex %= 4;
 		}
@@ -1665,7 +1661,7 @@ public class GameControl : MonoBehaviour
 	{
 		drawCountdown = 300;
 		SetCountdownTxt();
-		drawCountdownTxt_draw.transform.parent.GetChild(0).GetComponent<Text>().color = Color.grey;;
+		drawCountdownTxt_draw.transform.parent.GetChild(0).GetComponent<Text>().color = Color.grey;
 		drawModule.but.GetComponent<Button>().interactable = false;
 		for (int i = 0; i < 300; i++)
 		{
@@ -1810,8 +1806,8 @@ public class GameControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns the first model still waiting to be unlocked whose coin, level or video condition is
-	/// met, or -1 if there is none.
+	/// Finds the first model still waiting to be unlocked whose coin, level or video condition is
+	/// met; index is -1 and the result false if there is none.
 	/// </summary>
 	private bool NewSkinHint(out int index)
 	{
