@@ -47,14 +47,14 @@ public class LocalizationManager : MonoBehaviour {
         {
             if (!string.IsNullOrWhiteSpace(str))
             {
-                string[] str2 = str.Split('=');
+                string[] columns = str.Split('=');
                 List<String> list = new List<string>
                 {
-                    str2[1],
-                    str2[2]
+                    columns[1],
+                    columns[2]
                 };
 
-                dic.Add(str2[0], list);
+                dic.Add(columns[0], list);
             }
         }
     }
@@ -68,7 +68,7 @@ public class LocalizationManager : MonoBehaviour {
         {
             return null;
         }
-        List<String> list = null;
+        List<String> list;
         dic.TryGetValue(key, out list);
         return list[(int)lan];
     }

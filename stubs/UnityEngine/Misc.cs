@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Events, UnityEngine.Rendering, UnityEngine.SocialPlatforms): events and enums.
+// Stand-in for the Unity engine (UnityEngine.Events, UnityEngine.Rendering): events and enums.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -28,9 +28,4 @@ namespace UnityEngine.Rendering
     public enum StencilOp { Keep, Zero, Replace, IncrementSaturate, DecrementSaturate, Invert, IncrementWrap, DecrementWrap }
     public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
     [System.Flags] public enum ColorWriteMask { Alpha = 1, Blue = 2, Green = 4, Red = 8, All = 15 }
-}
-
-namespace UnityEngine.SocialPlatforms
-{
-    internal static class Placeholder { }
 }
